@@ -1,0 +1,197 @@
+using System;
+using Gtk;
+using Gdk;
+
+namespace solManager.Workspace.Configs.Editors
+{
+	/// <summary>
+	/// Every editor window should inherit this class.
+	/// </summary>
+	public abstract class Editor : Gtk.Window, Gtk.CellEditable
+	{
+		public enum Status
+		{
+			Ok,
+			Cancelled,
+			FocusLost
+		}
+		
+		private string path;
+		private Status status = Status.Ok;
+		
+		/// <summary>
+		/// Return result from this editor
+		/// </summary>
+		/// <returns>New value</returns>
+		public abstract string getResult();
+		
+		#region constructors
+		
+		public Editor(Gdk.Rectangle rect) : base(Gtk.WindowType.Popup)
+		{
+			this.DestroyWithParent = true;
+			this.CanFocus = true;
+
+			this.Move(rect.X, rect.Y);
+			this.Resize(rect.Width, rect.Height);
+			
+			this.ButtonPressEvent += new ButtonPressEventHandler(Editor_ButtonPressEvent);
+			this.FocusOutEvent += new FocusOutEventHandler(Editor_FocusOutEvent);
+		}
+		
+		#endregion
+		
+		#region helper methods
+		
+		protected virtual void lockEditor()
+		{
+			// show, grab mouse & keyboard
+			this.ShowAll();
+			
+			Gtk.Grab.Add(this);
+			Gdk.Pointer.Grab(
+				                this.GdkWindow, 
+				                true, 
+				                Gdk.EventMask.PointerMotionMask | Gdk.EventMask.ButtonPressMask, 
+				                null,
+				                null,
+				                Gtk.Global.CurrentEventTime);
+			Gdk.Keyboard.Grab(
+				                this.GdkWindow,
+				                true, 
+				                Gtk.Global.CurrentEventTime);
+				                
+		}
+		
+		
+		protected virtual void unlockEditor()
+		{
+			// remove grab from mouse and keyboard
+			Gtk.Grab.Remove(this);
+
+			this.Hide();
+		}
+		
+		
+		/// <summary>
+		/// Editor lost focus
+		/// </summary>
+		private void Editor_FocusOutEvent(object o, Gtk.FocusOutEventArgs args)
+		{
+			hideEditor(Status.FocusLost);
+		}
+		
+		
+		#endregion
+		
+		#region properties
+		
+		public Status EditStatus
+		{
+			get { return status; }
+		}
+		
+		public virtual bool isCancelled()
+		{
+			return (status == Status.Cancelled);
+		}
+		
+		#endregion
+		
+		public void hideEditor(Status status)
+		{
+			unlockEditor();
+			
+			this.status = status;
+
+			FinishEditing();
+			RemoveWidget();
+		}
+		
+		
+		#region editable methods
+
+		
+		
+		// same as editable.Start / RemoveWidget / FinishEditing
+		private EventHandler OnEditingDone;
+		private EventHandler OnWidgetRemoved;
+		
+		public virtual event EventHandler EditingDone 
+		{
+			add { OnEditingDone += value; }
+			remove { OnEditingDone -= value; }
+		}
+		
+		public virtual event EventHandler WidgetRemoved
+		{
+			add { OnWidgetRemoved += value; }
+			remove { OnWidgetRemoved -= value; }
+		}
+		
+		public void FinishEditing()
+		{
+			if (OnEditingDone != null)
+			{
+				OnEditingDone(this, new EventArgs());
+			}
+		}
+		
+		public void RemoveWidget()
+		{
+			if (OnWidgetRemoved != null)
+			{
+				OnWidgetRemoved(this, new EventArgs());
+			}
+		}
+		
+		public void StartEditing(Event evt)
+		{
+		}
+
+		#endregion
+		
+		/// <summary>
+		/// Pass mouse events to parent widget
+		/// </summary>
+		private void Editor_ButtonPressEvent(object o, Gtk.ButtonPressEventArgs args)
+		{
+			// get mouse position
+			int mouseX = (int)args.Event.XRoot;
+			int mouseY = (int)args.Event.YRoot;
+			
+			// get allocation
+             int rootX, rootY;
+			this.GdkWindow.GetRootOrigin(out rootX, out rootY);
+			rootX += this.Allocation.X;
+			rootY += this.Allocation.Y;
+			
+			Gdk.Rectangle origal_alloc = this.Allocation;
+			
+			// origin
+			int origx = origal_alloc.X + rootX;
+			int origy = origal_alloc.Y + rootY;
+			int endx = origx + origal_alloc.Width;
+			int endy = origy + origal_alloc.Height;
+			
+			if (mouseX > origx && mouseX < endx && mouseY > origy && mouseY < endy)
+			{
+				// this was local event
+				return;
+			}
+			
+			// click outside the editor closes it
+			hideEditor(Status.FocusLost);
+		}
+
+		#region properties
+		
+		public string Path
+		{
+			get { return path; }
+			set { path = value; }
+		}
+		
+		#endregion
+	}
+}

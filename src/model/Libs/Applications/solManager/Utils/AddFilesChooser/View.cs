@@ -1,0 +1,92 @@
+using System;
+using Gtk;
+
+using solManager.Utils;
+
+
+namespace solManager.Utils.AddFilesChooser
+{
+    public class View
+    {
+        private FileChooserDialog dialog;
+        
+        public View(string label)
+            : this(label, null)
+        {
+        }
+
+        private string startFolder;
+
+        public View(string label, string initialFolder)
+        {
+            startFolder = initialFolder;
+            
+            dialog = new FileChooserDialog(label, solManager.Workspace.View.GetMainWindow(), FileChooserAction.Open,
+                    Gtk.Stock.Cancel, ResponseType.Cancel, Gtk.Stock.Open, ResponseType.Ok);
+            dialog.Modal = true;
+            dialog.SelectMultiple = true;
+            
+            solManager.Workspace.Controller controller = solManager.Workspace.Controller.Get();
+
+            sol.Configuration conf = null;
+            if (controller.ActiveConfiguration != null)
+                conf = controller.Workspace.getConfiguration(controller.ActiveConfiguration);
+            
+            if (conf != null)
+            {
+                
+                string[] fl = conf.Info.FileFilters;
+                foreach (string f in fl)
+                {
+                    string[] pair = f.Split(new char[1] { '|' });
+
+                    string[] pattern = pair[1].Split(new char[1] { ',' });
+
+                    FileFilter filter = new FileFilter();
+                    filter.Name = pair[0];
+                    foreach (string p in pattern)
+                    {
+                        filter.AddPattern(p);
+                    }
+                    dialog.AddFilter(filter);
+
+                }
+            }
+
+                FileFilter textFilter = new FileFilter();
+                textFilter.Name = "Text documents";
+                textFilter.AddPattern("*.txt");
+                textFilter.AddPattern("*.doc");
+                dialog.AddFilter(textFilter);
+                    
+                FileFilter htmlFilter = new FileFilter();
+                htmlFilter.Name = "HTML documents";
+                htmlFilter.AddPattern("*.htm");
+                htmlFilter.AddPattern("*.html");                
+                dialog.AddFilter(htmlFilter);
+
+                FileFilter allFilter = new FileFilter();
+                allFilter.Name = "All files";
+                allFilter.AddPattern("*");
+                dialog.AddFilter(allFilter);
+        
+        }
+
+        public string[] Run()
+        {
+            if (startFolder != null)
+                dialog.SetCurrentFolder(startFolder);
+
+            int result = dialog.Run();
+
+            dialog.Hide();
+
+            if (result == (int)ResponseType.Ok)
+            {
+                return dialog.Filenames;
+            }
+
+            return null;
+        }        
+    }
+}

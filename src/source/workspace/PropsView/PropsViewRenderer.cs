@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using Gtk;
+using GLib;
+
+namespace solManager.Workspace.PropsView {
+	public class PropsViewRenderer: CellRendererText {
+		public struct EditedArgs {
+			public string NewText;
+			public string Path;
+			
+			public EditedArgs(string text,string path) {
+				NewText=text;
+				Path=path;
+			}
+		};
+		
+		public delegate void EditedHandler(object sender,EditedArgs args);
+					
+		public PropsViewRenderer()
+		{
+		}
+		
+		public override CellEditable StartEditing(
+			Gdk.Event evnt, Widget widget, 
+			string path, Gdk.Rectangle background_area, 
+			Gdk.Rectangle cell_area, CellRendererState flags)
+		{
+		    	if (!Editable)
+		       	 return null;
+
+			TreeView view=(TreeView) widget;
+		        int xs,ys; view.BinWindow.GetOrigin(out xs, out ys);
+		        cell_area.X += xs;
+			cell_area.Y += ys;
+	
+			TreeIter       item;
+			view.Model.GetIter(out item,new TreePath(path));
+			
+			string	Name = (string) view.Model.GetValue(item, 0);
+			Controller.ItemProperty value = (Controller.ItemProperty) view.Model.GetValue(item, 2);
+			
+			if ( !value.IsEditable )
+				return null;
+			
+			solManager.Workspace.Configs.Editors.Editor editor = null;
+			
+			if ( value.Values != null && value.Values.Length > 0 ) {
+				sol.Types.StringChoice	list=new sol.Types.StringChoice(value.Values);
+				editor=new solManager.Workspace.Configs.Editors.ComboEditor(list,cell_area,Name,this.Text);
+			}
+			
+			if ( editor != null ) {
+				editor.Path = path;
+				
+				editor.EditingDone += new EventHandler(editor_EditingDone);
+				editor.Show();
+				
+				return editor;
+			} else
+				return null;
+		}
+		
+		public virtual event EditedHandler Edited {
+			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+			add { f += value; }
+			
+			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+			remove { f -= value; }
+		}
+		
+		 private void editor_EditingDone(object sender, EventArgs e) {
+			Configs.Editors.Editor editor=sender as Configs.Editors.Editor;
+			
+			if (f != null)
+				f(this,new EditedArgs( editor.getResult(),editor.Path ));
+	    }
+		
+		private EditedHandler f;
+	}
+}
