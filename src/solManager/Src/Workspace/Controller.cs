@@ -7,6 +7,7 @@ using System.Reflection;
 
 using solManager.Utils;
 using Log = solManager.Utils.Log;
+using InputDialog = solManager.Utils.InputDialog;
 
 using sol;
 
@@ -566,7 +567,7 @@ namespace solManager.Workspace
 				type = PopupMenu.Controller.MenuType.Configuration;
 			}
 
-			popupController.popup( type, o );
+			popupController.popup( type, new object[] { o } );
 		}
 
 		public void onManageDependencies( Project p )

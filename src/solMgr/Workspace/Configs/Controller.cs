@@ -1,5 +1,4 @@
 using sol;
-using solManager.Stability;
 using solManager.Utils;
 
 namespace solManager.Workspace.Configs

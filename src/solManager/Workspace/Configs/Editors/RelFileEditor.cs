@@ -79,8 +79,8 @@ namespace solManager.Workspace.Configs.Editors
 			if(fdlg.Run() == (int)ResponseType.Accept) {
 				string name = fdlg.Filename;
 				
-				if(!Path.HasExtension(name) && relFilePath.getDefaultExtension().Length > 0)
-					name = Path.ChangeExtension(name, relFilePath.getDefaultExtension());
+				if(!System.IO.Path.HasExtension(name) && relFilePath.getDefaultExtension().Length > 0)
+					name = System.IO.Path.ChangeExtension(name, relFilePath.getDefaultExtension());
 				
 				string wspath = solManager.Workspace.Controller.Get().Workspace.WorkingFolder;
 				wspath = Util.ConvertToSOLPath(wspath);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Specialized;
 using sol;
 using solManager.Utils;
+using Log = solManager.Utils.Log;
 using solManager.Workspace;
 
 namespace solManager.Workspace.Configs.Editors
