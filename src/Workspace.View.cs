@@ -853,7 +853,7 @@ namespace solManager.Workspace
 					
 					if (responseId == (int)ResponseType.Yes)
 					{
-						controller.Workspace.save();
+						controller.onSaveWorkspace();
 						return true;
 					}
 	

@@ -85,6 +85,13 @@ namespace solManager.Tests
 			Assert.Throws<sol.Exception>( delegate { sol.Workspace.Load( "p.sp" ); } );
 			Assert.Throws<sol.Exception>( delegate { sol.Workspace.Load( "text.sws" ); } );
 			Assert.Throws<sol.Exception>( delegate { Project.Load( "missing.sp" ); } );
+
+			// no plug-in folder: no configuration types, and a workspace that names one is refused
+			File.WriteAllText( "cfg.sws", "<Workspace><Configuration Name=\"Debug\" Type=\"sol.ConfigNET\" /></Workspace>" );
+			new sol.Plugins.Manager( Path.Combine( dir, "Plugins" ) );
+			Assert.AreEqual( 0, sol.Plugins.Manager.Get().NumConfigs );
+			Assert.Throws<sol.Exception>( delegate { sol.Workspace.Load( "cfg.sws" ); } );
+			new sol.Plugins.Manager( Path.Combine( Path.GetDirectoryName( typeof( Project ).Assembly.Location ), "Plugins" ) );
 		}
 
 		[Test]

@@ -37,6 +37,7 @@ namespace solManager.Tests
 			Assert.AreEqual( new string[] { "Workspace <demo>", "Projects", "app", "Configurations" }, Gui.TreeRows );
 			Assert.AreEqual( file, controller.getRecentFiles()[ 0 ] );
 			controller.onCloseWorkspace();
+			Directory.SetCurrentDirectory( Path.GetTempPath() );
 			Directory.Delete( dir, true );
 		}
 	}

@@ -17,23 +17,13 @@ namespace sol
 			public string[] Subsets = new string[ 0 ];
 		}
 
-		// Hidden properties of a project's ConfigProperties
+		// Properties of a project's ConfigProperties that no PropertyDesc shows
 		private const string skippedProperty = "Skipped";
 		private const string skippedItemsProperty = "SkippedItems";
 
 		private string name = "";
 		private ConfigInfo info = new ConfigInfo();
 		private Map properties = new Map();
-
-		protected Configuration()
-		{
-			PropertyDesc desc = new PropertyDesc( "Build", "Project excluded from build", typeof( string ), PropertyScope.Project, true );
-			desc.IsHidden = true;
-			properties[ skippedProperty ] = desc;
-			desc = new PropertyDesc( "Build", "Items excluded from build", typeof( string ), PropertyScope.Project, true );
-			desc.IsHidden = true;
-			properties[ skippedItemsProperty ] = desc;
-		}
 
 		public string Name
 		{

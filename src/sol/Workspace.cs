@@ -131,14 +131,19 @@ namespace sol
 		}
 
 		/// <summary>
-		/// Adds the project file to the workspace; the project gets ConfigProperties
-		/// for each configuration of the workspace that it lacks
+		/// Adds the project file to the workspace
 		/// </summary>
 		public void addProject( string path )
 		{
 			Project p = Project.Load( path );
 			string folder = Util.ConvertToSOLPath( Path.GetDirectoryName( Path.GetFullPath( path ) ) );
 			addRecord( new ProjectRecord( p, Util.GetRelativePath( Util.ConvertToSOLPath( workingFolder ), folder ), Path.GetFileName( path ) ) );
+			addMissingConfigProperties( p );
+		}
+
+		// The project gets ConfigProperties for each configuration of the workspace that it lacks
+		private void addMissingConfigProperties( Project p )
+		{
 			foreach( Configuration config in configs )
 			{
 				if( p.getConfigProperties( config.Name ) == null )
@@ -274,7 +279,7 @@ namespace sol
 
 		/// <summary>
 		/// Loads a workspace file with its projects; the configurations are created
-		/// by the plug-in manager
+		/// by the plug-in manager. Every project gets ConfigProperties for each configuration.
 		/// </summary>
 		public static Workspace Load( string fileName )
 		{
@@ -297,6 +302,8 @@ namespace sol
 			}
 			foreach( XmlElement elem in root.GetElementsByTagName( "ConfigProperties" ) )
 				ws.addConfigProperties( elem.GetAttribute( "Name" ), ConfigProperties.load( elem ) );
+			foreach( ProjectRecord rec in ws.projects )
+				ws.addMissingConfigProperties( rec.Project );
 			return ws;
 		}
 	}

@@ -819,7 +819,7 @@ namespace solManager.Workspace
 				{
 					properties.Add( new ItemPropertyItemSkipped( "Excluded from build", activeConfig, item ) );
 				}
-				properties.Add( new ItemProperty( "Full path", Util.ConvertToSystemPath( Util.Combine( Workspace.WorkingFolder, item.Name ) ) ) );
+				properties.Add( new ItemProperty( "Full path", Util.ConvertToSystemPath( Util.Combine( Workspace.WorkingFolder, Util.Combine( Workspace.getProjectRecord( item.Parent.Project ).RelativePath, item.Name ) ) ) ) );
 				properties.Add( new ItemProperty( "ID", item.Id.ToString() ) );
 			}
 			else if( o is sol.Project || o is sol.Workspace.ProjectRecord )

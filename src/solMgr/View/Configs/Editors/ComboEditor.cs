@@ -39,6 +39,13 @@ namespace solManager.Workspace.Configs.Editors
 			
 			// open the list right away
 			combobox.Popup();
+			// a choice ends the edit
+			combobox.Changed += new EventHandler(combobox_Changed);
+		}
+		
+		private void combobox_Changed(object sender, EventArgs e)
+		{
+			hideEditor(Status.Ok);
 		}
 		
 		protected override void lockEditor()

@@ -71,6 +71,7 @@ namespace solManager.Workspace.Configs
 			
 			configsView.Model = configsStore;
 			propertiesView.Model = propertiesStore;
+			propertiesView.Realize();	// the row colours come from the realized style
 
 			propertiesView.ButtonPressEvent += new ButtonPressEventHandler(propertiesView_ButtonPressEvent);
 			propertiesView.FixedHeightMode = true;

@@ -1,0 +1,131 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using NUnit.Framework;
+
+using sol;
+
+namespace solManager.Tests
+{
+	[TestFixture]
+	public class ConfigNETTests
+	{
+		solManager.Workspace.Controller controller;
+		string dir;
+		string file;
+
+		// A new workspace with the .NET configuration "Debug", created by the plug-in manager from bin/Plugins
+		[SetUp]
+		public void setUp()
+		{
+			controller = Gui.Get();
+			dir = Path.Combine( Path.GetTempPath(), "soltest-" + Guid.NewGuid() );
+			Directory.CreateDirectory( dir );
+			file = Path.Combine( dir, "demo.sws" );
+			controller.onNewWorkspace( file );
+			Configuration config = sol.Plugins.Manager.Get().createConfiguration( "sol.ConfigNET" );
+			config.Name = "Debug";
+			controller.Workspace.addConfiguration( config );
+			controller.Workspace.getConfigProperties( "Debug" ).SetProperty( "MakeFile", "Makefile" );
+			controller.ActiveConfiguration = "Debug";
+		}
+
+		[TearDown]
+		public void tearDown()
+		{
+			controller.onSaveWorkspace();
+			controller.onCloseWorkspace();
+			Directory.SetCurrentDirectory( Path.GetTempPath() );
+			Directory.Delete( dir, true );
+		}
+
+		Project addProject( string name, string target, params string[] sources )
+		{
+			Directory.CreateDirectory( Path.Combine( dir, name ) );
+			Project p = SolTests.addProject( controller.Workspace, Path.Combine( dir, name + "/" + name + ".sp" ), name );
+			foreach( string source in sources )
+			{
+				string[] parts = source.Split( '|' );
+				File.WriteAllText( Path.Combine( dir, name + "/" + parts[ 0 ] ), parts[ 1 ] );
+				p.RootFolder.addItem( new Item( parts[ 0 ] ) );
+			}
+			ConfigProperties cp = p.getConfigProperties( "Debug" );
+			cp.SetProperty( "OutputFile", "bin/" + name + ( target == "library" ? ".dll" : ".exe" ) );
+			cp.SetProperty( "Target", target );
+			return p;
+		}
+
+		static string run( string command, string args, string dir )
+		{
+			ProcessStartInfo info = new ProcessStartInfo( command, args );
+			info.WorkingDirectory = dir;
+			info.UseShellExecute = false;
+			info.RedirectStandardOutput = true;
+			Process proc = Process.Start( info );
+			string output = proc.StandardOutput.ReadToEnd();
+			proc.WaitForExit();
+			Assert.AreEqual( 0, proc.ExitCode, command + " " + args + " failed:\n" + output );
+			return output;
+		}
+
+		[Test]
+		public void configurationSurvivesSaveAndOpen()
+		{
+			Project p = addProject( "app", "exe", "Main.cs|class M {}" );
+			controller.Workspace.getConfiguration( "Debug" ).setItemSkippedStatus( p.RootFolder[ 0 ], true );
+			addProject( "lib", "library" ).removeConfigProperties( "Debug" );
+			controller.onSaveWorkspace();
+			controller.onCloseWorkspace();
+
+			controller.onOpenWorkspace( file );
+			Configuration config = controller.Workspace.getConfiguration( "Debug" );
+			Assert.AreEqual( "sol.ConfigNET", config.GetType().FullName );
+			Assert.AreEqual( "Debug", controller.ActiveConfiguration );
+			Assert.AreEqual( "Makefile", controller.Workspace.getConfigProperties( "Debug" ).GetProperty( "MakeFile" ) );
+			Project app = controller.Workspace.getProject( 0 );
+			Assert.AreEqual( "exe", app.getConfigProperties( "Debug" ).GetProperty( "Target" ) );
+			Assert.IsTrue( config.isSkipped( app.RootFolder[ 0 ] ) );
+			// a project without properties for a configuration gets them on open
+			Assert.IsNotNull( controller.Workspace.getProject( 1 ).getConfigProperties( "Debug" ) );
+		}
+
+		[Test]
+		public void buildWorkspace()
+		{
+			Project lib = addProject( "lib", "library",
+				"Lib.cs|public class Lib { public static string Hello() { return \"hello from lib\"; } }" );
+			Project app = addProject( "app", "exe",
+				"Main.cs|class M { static void Main() {\n#if LOUD\nSystem.Console.WriteLine( Lib.Hello() + \" \" + new System.Xml.XmlDocument().GetType().Name );\n#endif\n} }",
+				"Broken.cs|this does not compile" );
+			addProject( "extra", "library", "Extra.cs|this does not compile either" );
+			Configuration config = controller.Workspace.getConfiguration( "Debug" );
+			config.setItemSkippedStatus( app.findByName( "Broken.cs" ), true );
+			config.setProjectSkippedStatus( controller.Workspace.getProject( 2 ), true );
+			ConfigProperties cp = app.getConfigProperties( "Debug" );
+			cp.SetProperty( "References", "LOCAL=" + lib.Id + ";GAC=System.Xml,4.0.0.0,neutral,b77a5c561934e089" );
+			cp.SetProperty( "Defines", "DEBUG\nLOUD" );
+			controller.Workspace.getProjectRecord( app ).addDependancy( lib.Id );
+
+			controller.onBuildWorkspace();
+			Assert.IsFalse( File.ReadAllText( Path.Combine( dir, "Makefile" ) ).Contains( "extra" ) );
+			Assert.IsFalse( File.Exists( Path.Combine( dir, "extra/extra.mk" ) ) );
+			StringAssert.Contains( "Processed 3 projects.", Gui.LogText );
+
+			run( "make", "", dir );
+			Assert.AreEqual( "hello from lib XmlDocument\n", run( "mono", "bin/app.exe", dir ) );
+		}
+
+		[Test]
+		public void validateWorkspace()
+		{
+			addProject( "lib", "library" );
+			Project app = addProject( "app", "exe" );
+			app.getConfigProperties( "Debug" ).SetProperty( "OutputFile", "" );
+
+			controller.onValidateWorkspace();
+			StringAssert.Contains( "Project \"lib\" is Ok.", Gui.LogText );
+			StringAssert.Contains( "Project \"app\": property OutputFile has no value", Gui.LogText );
+			StringAssert.Contains( "Error! Project \"app\" is not valid.", Gui.LogText );
+		}
+	}
+}
