@@ -97,10 +97,12 @@ namespace solManager.Tests
 			Project app = addProject( "app", "exe",
 				"Main.cs|class M { static void Main() {\n#if LOUD\nSystem.Console.WriteLine( Lib.Hello() + \" \" + new System.Xml.XmlDocument().GetType().Name );\n#endif\n} }",
 				"Broken.cs|this does not compile" );
-			addProject( "extra", "library", "Extra.cs|this does not compile either" );
+			// excluded from build, so neither compiled nor checked
+			Project extra = addProject( "extra", "library", "Extra.cs|this does not compile either" );
+			extra.getConfigProperties( "Debug" ).SetProperty( "OutputFile", "" );
 			Configuration config = controller.Workspace.getConfiguration( "Debug" );
 			config.setItemSkippedStatus( app.findByName( "Broken.cs" ), true );
-			config.setProjectSkippedStatus( controller.Workspace.getProject( 2 ), true );
+			config.setProjectSkippedStatus( extra, true );
 			ConfigProperties cp = app.getConfigProperties( "Debug" );
 			cp.SetProperty( "References", "LOCAL=" + lib.Id + ";GAC=System.Xml,4.0.0.0,neutral,b77a5c561934e089" );
 			cp.SetProperty( "Defines", "DEBUG\nLOUD" );

@@ -61,8 +61,7 @@ namespace sol
 		/// <summary>Ids of the project's items excluded from build</summary>
 		private ArrayList getSkippedItems( Project project )
 		{
-			ConfigProperties cp = project.getConfigProperties( name );
-			string ids = cp == null ? null : cp.GetProperty( skippedItemsProperty );
+			string ids = project.getConfigProperties( name ).GetProperty( skippedItemsProperty );
 			return new ArrayList( ( ids == null ? "" : ids ).Split( new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries ) );
 		}
 
@@ -73,8 +72,7 @@ namespace sol
 
 		public bool isSkipped( Project project )
 		{
-			ConfigProperties cp = project.getConfigProperties( name );
-			return cp != null && cp.GetProperty( skippedProperty ) == "True";
+			return project.getConfigProperties( name ).GetProperty( skippedProperty ) == "True";
 		}
 
 		public void setItemSkippedStatus( Item item, bool skipped )

@@ -69,8 +69,7 @@ namespace sol
 		/// </summary>
 		private string getValue( Project project, string name )
 		{
-			ConfigProperties cp = project.getConfigProperties( Name );
-			string val = cp == null ? null : cp.GetProperty( name );
+			string val = project.getConfigProperties( Name ).GetProperty( name );
 			if( val == null || val.Length == 0 )
 				val = project.Workspace.getConfigProperties( Name ).GetProperty( name );
 			return val == null ? "" : val;
