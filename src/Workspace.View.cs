@@ -237,6 +237,9 @@ namespace solManager.Workspace
 			{
 				string fileName = fcd.Filename;
 				
+				if (!System.IO.Path.HasExtension(fileName))
+					fileName += ".sws";
+				
 				if (System.IO.File.Exists(fileName) || System.IO.Directory.Exists(fileName))
 				{
 					Gtk.MessageDialog md = new Gtk.MessageDialog (
@@ -249,9 +252,6 @@ namespace solManager.Workspace
 					md.Hide();
 					return;
 				}
-				
-				if (!System.IO.Path.HasExtension(fileName))
-					fileName += ".sws";
 				
 				controller.onNewWorkspace(fileName);
 			}
@@ -1033,7 +1033,7 @@ namespace solManager.Workspace
 		// Handle event when active configuration is changed
 		private void comboboxActiveCfg_Changed(object sender, EventArgs e)
 		{
-			if (controller.Workspace != null)
+			if (controller.Workspace != null && comboboxActiveCfg.Active != -1)
 			{
 				controller.ActiveConfiguration = controller.Workspace.getConfiguration(comboboxActiveCfg.Active).Name;
 				

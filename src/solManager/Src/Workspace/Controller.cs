@@ -189,9 +189,6 @@ namespace solManager.Workspace
 				bChanged = false;
 				if( workspace.NumConfigs > 0)
 					activeConfiguration = workspace.getConfiguration( 0 ).Name;
-				view.updateView();
-				view.clearItemProperties();
-
 				addRecentFile( filename );
 
 				Log.Get().message( "Workspace \"{0}\" opened", workspace.Name );
@@ -202,6 +199,8 @@ namespace solManager.Workspace
 				Log.Get().message( "Unable to open workspace. System error:\n{0}\n", ex.Message );
 				workspace = null;
 			}
+			view.updateView();
+			view.clearItemProperties();
 		}
 
 		/// <summary>
@@ -421,8 +420,7 @@ namespace solManager.Workspace
 				p = null;
 				workspace.addProject( path );
 				
-				bChanged = true;
-				view.updateView( HolderProjects );
+				invalidate( HolderProjects );
 
 				Log.Get().message( "Project \"{0}\" was added to workspace", path );
 			}
@@ -673,6 +671,8 @@ namespace solManager.Workspace
 				Workspace.addConfigProperties( newName, props2 );
 
 				config.Name = newName;
+				if( activeConfiguration == oldName )
+					activeConfiguration = newName;
 
 				invalidate();
 				view.updateView();

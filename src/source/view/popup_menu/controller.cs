@@ -305,8 +305,10 @@ namespace solManager.Workspace.PopupMenu
 			string dirPath=solManager.Utils.DirChooser.Controller.Show(
 				"Select directory to import",prevPath);
 			
-			if( dirPath!=null && dirPath.Length>0 )
+			if( dirPath!=null && dirPath.Length>0 ) {
 				importFolder(dirPath,"",projRec,projRec.Project.RootFolder);
+				controller.invalidate(projRec);
+			}
 		}
 		
 		public void onProject_CreateFolder(object o,EventArgs evt) {
@@ -412,6 +414,7 @@ namespace solManager.Workspace.PopupMenu
 					controller.Workspace.getProjectRecord(project);
 				
 				importFolder(dirPath,"",projRec,folder);
+				controller.invalidate(folder);
 			}
 		}
 		

@@ -309,6 +309,7 @@ namespace solManager.Workspace.Configs
 						propName = (string) propertiesStore.GetValue(iter, (int) PropsIndex.Name);
 						scope = (LineScope) propertiesStore.GetValue(iter, (int) PropsIndex.Scope);
 						setPropertyValue(propName, "", scope);
+						Changed = true;
 					}
 				}
 			}
