@@ -59,6 +59,7 @@ namespace solManager.Workspace.Configs.Editors
 		public ComboEditor(sol.Types.StringChoice choice, Gdk.Rectangle rect, string key, string val) : base(rect)
 		{
 			stringChoice = choice;
+			stringChoice.fromString(val);
 			
 			init();
 		}

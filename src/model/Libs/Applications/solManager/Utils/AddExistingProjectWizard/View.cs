@@ -30,6 +30,12 @@ namespace solManager.Utils.AddExistingProjectWizard
 
         private ArrayList actions = null;
 
+        // libglade builds only widgets of the classes that GTK has registered
+        static View()
+        {
+            GLib.GType fileChooser = Gtk.FileChooserWidget.GType;
+        }
+
         public View(solManager.Workspace.Controller controller)
             :base(Util.GetResourceName("solManager.Resources.AddExistingProjectWizard.addexistingprjwizard.glade"),"addexistingprjdialog")
         {
