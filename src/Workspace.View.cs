@@ -208,13 +208,13 @@ namespace solManager.Workspace
 		#endregion
 		
 		#region Event handlers of main menu items
-		// When "New" menu item is invoked
-		protected void newWorkspace()
+		// Ask user a workspace filename to save to, ".sws" added when it has no extension.
+		// Returns null if user cancelled
+		private string chooseWorkspaceFile(string title, string acceptButton)
 		{
-			// Ask user workspace filename
-			Gtk.FileChooserDialog fcd = new Gtk.FileChooserDialog("Create new workspace", 
+			Gtk.FileChooserDialog fcd = new Gtk.FileChooserDialog(title, 
 				workspaceView, FileChooserAction.Save, 
-				Gtk.Stock.Cancel, ResponseType.Cancel, Gtk.Stock.Open, ResponseType.Accept);
+				Gtk.Stock.Cancel, ResponseType.Cancel, acceptButton, ResponseType.Accept);
 				
 			fcd.Modal = true;
 			
@@ -233,28 +233,40 @@ namespace solManager.Workspace
 			int response = fcd.Run();
 			fcd.Hide();
 			
-			if (response == (int)(ResponseType.Accept))
+			if (response != (int)(ResponseType.Accept))
+				return null;
+			
+			string fileName = fcd.Filename;
+			
+			if (!System.IO.Path.HasExtension(fileName))
+				fileName += ".sws";
+			
+			return fileName;
+		}
+		
+		// When "New" menu item is invoked
+		protected void newWorkspace()
+		{
+			// Ask user workspace filename
+			string fileName = chooseWorkspaceFile("Create new workspace", Gtk.Stock.Open);
+			
+			if (fileName == null)
+				return;
+			
+			if (System.IO.File.Exists(fileName) || System.IO.Directory.Exists(fileName))
 			{
-				string fileName = fcd.Filename;
-				
-				if (!System.IO.Path.HasExtension(fileName))
-					fileName += ".sws";
-				
-				if (System.IO.File.Exists(fileName) || System.IO.Directory.Exists(fileName))
-				{
-					Gtk.MessageDialog md = new Gtk.MessageDialog (
-						workspaceView, 
-						Gtk.DialogFlags.Modal, 
-						Gtk.MessageType.Error, 
-						Gtk.ButtonsType.Ok, 
-						"Selected file already exsits. You should select non-existing file");
-					md.Run();
-					md.Hide();
-					return;
-				}
-				
-				controller.onNewWorkspace(fileName);
+				Gtk.MessageDialog md = new Gtk.MessageDialog (
+					workspaceView, 
+					Gtk.DialogFlags.Modal, 
+					Gtk.MessageType.Error, 
+					Gtk.ButtonsType.Ok, 
+					"Selected file already exsits. You should select non-existing file");
+				md.Run();
+				md.Hide();
+				return;
 			}
+			
+			controller.onNewWorkspace(fileName);
 		}
 		
 		// When "Open" menu item is invoked
@@ -291,6 +303,15 @@ namespace solManager.Workspace
 		protected void saveWorkspace()
 		{
 			controller.onSaveWorkspace();
+		}
+		
+		// When "Save As" menu item is invoked
+		protected void saveWorkspaceAs()
+		{
+			string fileName = chooseWorkspaceFile("Save workspace as", Gtk.Stock.Save);
+			
+			if (fileName != null)
+				controller.onSaveWorkspaceAs(fileName);
 		}
 		
 		// When "Close" menu item is invoked
@@ -1092,6 +1113,11 @@ namespace solManager.Workspace
 		protected void on_menuitem_Save_activate (object o, EventArgs args)
 		{
 			saveWorkspace();
+		}
+		
+		protected void on_menuitem_SaveAs_activate (object o, EventArgs args)
+		{
+			saveWorkspaceAs();
 		}
 		
 		protected void on_menuitem_Close_activate (object o, EventArgs args)

@@ -17,7 +17,7 @@ namespace sol
 		public class ProjectRecord
 		{
 			internal Project project;
-			private string relativePath;
+			internal string relativePath;
 			private string name;
 			internal ArrayList dependencies = new ArrayList();
 
@@ -136,9 +136,15 @@ namespace sol
 		public void addProject( string path )
 		{
 			Project p = Project.Load( path );
-			string folder = Util.ConvertToSOLPath( Path.GetDirectoryName( Path.GetFullPath( path ) ) );
-			addRecord( new ProjectRecord( p, Util.GetRelativePath( Util.ConvertToSOLPath( workingFolder ), folder ), Path.GetFileName( path ) ) );
+			addRecord( new ProjectRecord( p, getRelativeFolder( path ), Path.GetFileName( path ) ) );
 			addMissingConfigProperties( p );
+		}
+
+		// Folder of the file 'path', relative to the working folder (SOL path)
+		private string getRelativeFolder( string path )
+		{
+			string folder = Util.ConvertToSOLPath( Path.GetDirectoryName( Path.GetFullPath( path ) ) );
+			return Util.GetRelativePath( Util.ConvertToSOLPath( workingFolder ), folder );
 		}
 
 		// The project gets ConfigProperties for each configuration of the workspace that it lacks
@@ -245,6 +251,21 @@ namespace sol
 			configProperties.Remove( name );
 		}
 		#endregion
+
+		/// <summary>
+		/// The workspace is saved as 'fileName' from now on; its folder becomes the working
+		/// folder. The projects stay where they are: their paths become relative to it.
+		/// </summary>
+		public void setFileName( string fileName )
+		{
+			string[] paths = new string[ projects.Count ];
+			for( int i=0; i<paths.Length; i++ )
+				paths[ i ] = getProjectPath( getProjectRecord( i ) );
+			this.fileName = Path.GetFileName( fileName );
+			workingFolder = Path.GetDirectoryName( Path.GetFullPath( fileName ) );
+			for( int i=0; i<paths.Length; i++ )
+				getProjectRecord( i ).relativePath = getRelativeFolder( paths[ i ] );
+		}
 
 		public void save()
 		{

@@ -220,6 +220,19 @@ namespace solManager.Workspace
 		}
 
 		/// <summary>
+		/// Save workspace as event handler. The workspace stays open under the new file name.
+		/// </summary>
+		/// <param name="filename">New workspace file name</param>
+		public void onSaveWorkspaceAs( string filename )
+		{
+			workspace.setFileName( filename );
+			Directory.SetCurrentDirectory( workspace.WorkingFolder );
+			onSaveWorkspace();
+			addRecentFile( filename );
+			view.updateView();
+		}
+
+		/// <summary>
 		/// Close workspace event handler. Clears internal members.
 		/// </summary>
 		public void onCloseWorkspace()
