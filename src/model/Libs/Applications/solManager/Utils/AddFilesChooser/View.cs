@@ -9,6 +9,10 @@ namespace solManager.Utils.AddFilesChooser
     public class View
     {
         private FileChooserDialog dialog;
+
+        // Gtk# frees the names of FileChooser.Filenames wrongly, which aborts the program: they are left unfreed
+        [System.Runtime.InteropServices.DllImport("libgtk-x11-2.0.so.0")]
+        static extern IntPtr gtk_file_chooser_get_filenames(IntPtr chooser);
         
         public View(string label)
             : this(label, null)
@@ -83,7 +87,7 @@ namespace solManager.Utils.AddFilesChooser
 
             if (result == (int)ResponseType.Ok)
             {
-                return dialog.Filenames;
+                return GLib.Marshaller.ListToArray<string>(new GLib.SList(gtk_file_chooser_get_filenames(dialog.Handle), typeof(string), true, false));
             }
 
             return null;
