@@ -8,53 +8,8 @@ using sol;
 namespace solManager.Tests
 {
 	[TestFixture]
-	public class ConfigNETTests
+	public class ConfigNETTests : WorkspaceFixture
 	{
-		solManager.Workspace.Controller controller;
-		string dir;
-		string file;
-
-		// A new workspace with the .NET configuration "Debug", created by the plug-in manager from bin/Plugins
-		[SetUp]
-		public void setUp()
-		{
-			controller = Gui.Get();
-			dir = Path.Combine( Path.GetTempPath(), "soltest-" + Guid.NewGuid() );
-			Directory.CreateDirectory( dir );
-			file = Path.Combine( dir, "demo.sws" );
-			controller.onNewWorkspace( file );
-			Configuration config = sol.Plugins.Manager.Get().createConfiguration( "sol.ConfigNET" );
-			config.Name = "Debug";
-			controller.Workspace.addConfiguration( config );
-			controller.Workspace.getConfigProperties( "Debug" ).SetProperty( "MakeFile", "Makefile" );
-			controller.ActiveConfiguration = "Debug";
-		}
-
-		[TearDown]
-		public void tearDown()
-		{
-			controller.onSaveWorkspace();
-			controller.onCloseWorkspace();
-			Directory.SetCurrentDirectory( Path.GetTempPath() );
-			Directory.Delete( dir, true );
-		}
-
-		Project addProject( string name, string target, params string[] sources )
-		{
-			Directory.CreateDirectory( Path.Combine( dir, name ) );
-			Project p = SolTests.addProject( controller.Workspace, Path.Combine( dir, name + "/" + name + ".sp" ), name );
-			foreach( string source in sources )
-			{
-				string[] parts = source.Split( '|' );
-				File.WriteAllText( Path.Combine( dir, name + "/" + parts[ 0 ] ), parts[ 1 ] );
-				p.RootFolder.addItem( new Item( parts[ 0 ] ) );
-			}
-			ConfigProperties cp = p.getConfigProperties( "Debug" );
-			cp.SetProperty( "OutputFile", "bin/" + name + ( target == "library" ? ".dll" : ".exe" ) );
-			cp.SetProperty( "Target", target );
-			return p;
-		}
-
 		static string run( string command, string args, string dir )
 		{
 			ProcessStartInfo info = new ProcessStartInfo( command, args );
