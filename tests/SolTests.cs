@@ -100,6 +100,7 @@ namespace solManager.Tests
 			Assert.AreEqual( "../../c/d.cs", Util.GetRelativePath( "/w/a/b", "/w/c/d.cs" ) );
 			Assert.AreEqual( "src/a.cs", Util.GetRelativePath( "/w/", "/w/src/a.cs" ) );
 			Assert.AreEqual( "", Util.GetRelativePath( "/w/a", "/w/a" ) );
+			Assert.AreEqual( "../../imp/f1.cs", Util.GetRelativePath( "/w/ws/../other/ext3", "/w/imp/f1.cs" ) );
 			Assert.AreEqual( "x.sp", Util.Combine( "", "x.sp" ) );
 			Assert.AreEqual( "/w", Util.Combine( "/w", "" ) );
 			Assert.AreEqual( "/w/a", Util.Combine( "/w/", "a" ) );

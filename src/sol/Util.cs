@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 
@@ -40,8 +41,8 @@ namespace sol
 		/// </summary>
 		public static string GetRelativePath( string baseDir, string path )
 		{
-			string[] b = baseDir.TrimEnd( '/' ).Split( '/' );
-			string[] p = path.Split( '/' );
+			string[] b = resolve( baseDir );
+			string[] p = resolve( path );
 			int common = 0;
 			while( common < b.Length && common < p.Length && b[ common ] == p[ common ] )
 				common++;
@@ -52,6 +53,21 @@ namespace sol
 			for( int i=common; i<p.Length; i++ )
 				result = Combine( result, p[ i ] );
 			return result;
+		}
+
+		// Folders of a SOL path, with '.' and 'folder/..' folded
+		private static string[] resolve( string path )
+		{
+			List<string> folders = new List<string>();
+			foreach( string f in path.TrimEnd( '/' ).Split( '/' ) )
+			{
+				int last = folders.Count - 1;
+				if( f == ".." && last >= 0 && folders[ last ] != ".." && folders[ last ] != "" )
+					folders.RemoveAt( last );
+				else if( f != "." )
+					folders.Add( f );
+			}
+			return folders.ToArray();
 		}
 
 		/// <summary>
