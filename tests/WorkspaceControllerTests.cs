@@ -322,6 +322,23 @@ namespace solManager.Tests
 			Assert.AreEqual( "exe", opened );
 			Assert.AreEqual( "library", p.getConfigProperties( "Debug" ).GetProperty( "Target" ) );
 			Assert.AreEqual( "demo[*] - Sol manager", Gui.Title );
+
+			// a list's dialog, closed unchanged, gives back the lines it opened on
+			Gui.answer( "Edit list", delegate( Gtk.Dialog d, Glade.XML xml ) {
+				d.Respond( Gtk.ResponseType.Ok );
+			} );
+			solManager.Workspace.Configs.Editors.ListEditorDlg list = new solManager.Workspace.Configs.Editors.ListEditorDlg( new string[] { "DEBUG", "TRACE" } );
+			Assert.IsTrue( list.run() );
+			Assert.AreEqual( new string[] { "DEBUG", "TRACE" }, list.Lines );
+
+			// with no configuration the dialog lists no properties, as after "Clear value"
+			controller.Workspace.removeConfiguration( controller.Workspace.getConfiguration( "Debug" ) );
+			solManager.Workspace.Configs.Controller configs = new solManager.Workspace.Configs.Controller(
+				controller, new object[] { controller.Workspace.getProjectRecord( p ) } );
+			solManager.Workspace.Configs.View view = (solManager.Workspace.Configs.View)Gui.field( configs, "view" );
+			view.updateProperties();
+			Assert.AreEqual( 0, view.getActiveConfigNames().Length );
+			Assert.AreEqual( 0, view.propertiesStore.IterNChildren() );
 		}
 
 		[Test]

@@ -17,6 +17,8 @@ namespace solManager.Workspace.Configs.Editors
 		// widgets
 		[Glade.Widget] Gtk.Dialog listeditdlg;
 		[Glade.Widget] Gtk.TextView textview;
+		// text of the dialog when it was closed
+		string text;
 
 		#endregion
 		
@@ -54,7 +56,8 @@ namespace solManager.Workspace.Configs.Editors
 
 			bool ret_val = (listeditdlg.Run() == (int)Gtk.ResponseType.Ok);
 			
-			listeditdlg.Hide();
+			text = textview.Buffer.Text.TrimEnd('\n');
+			listeditdlg.Destroy();
 			
 			return ret_val;
 		}
@@ -66,12 +69,12 @@ namespace solManager.Workspace.Configs.Editors
 		{
 			get
 			{
-                if (textview.Buffer.Text.Length == 0)
+                if (text.Length == 0)
                 {
                     return new string[0];
                 }
 
-                return textview.Buffer.Text.Split('\n');
+                return text.Split('\n');
 			}
 		}
 		

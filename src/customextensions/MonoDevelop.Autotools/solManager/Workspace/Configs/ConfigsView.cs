@@ -291,6 +291,7 @@ namespace solManager.Workspace.Configs
 				MenuItem menuItem = new MenuItem("Clear value");
 				menuItem.Activated += new EventHandler(onPopupMenu_clear);
 				menu.Append(menuItem);
+				menu.SelectionDone += delegate { menu.Destroy(); };
 				menu.ShowAll();
 				menu.Popup();
 			}
@@ -325,7 +326,7 @@ namespace solManager.Workspace.Configs
 		public string[] getActiveConfigNames(){
 			ArrayList activeConfigs = new ArrayList();
 			TreeIter iter;
-			configsStore.GetIterFirst(out iter);
+			if (configsStore.GetIterFirst(out iter))
 			do{
 				bool isActive = (bool) configsStore.GetValue(iter, 0);
 				if (isActive){
@@ -542,9 +543,9 @@ namespace solManager.Workspace.Configs
 			//Compute the intersection of the properties collections
 			TreeIter iter;
 			
-			configsStore.GetIterFirst(out iter);
 			Map commonProperties = new Map();
 			bool firstEntryFound = true;
+			if (configsStore.GetIterFirst(out iter))
 			do{
 				bool isActive = (bool) configsStore.GetValue(iter, 0);
 				if (isActive){
