@@ -231,12 +231,11 @@ namespace solManager.Workspace
 			fcd.AddFilter(filter);
 			
 			int response = fcd.Run();
-			fcd.Hide();
+			string fileName = fcd.Filename;
+			fcd.Destroy();
 			
 			if (response != (int)(ResponseType.Accept))
 				return null;
-			
-			string fileName = fcd.Filename;
 			
 			if (!System.IO.Path.HasExtension(fileName))
 				fileName += ".sws";
@@ -262,7 +261,7 @@ namespace solManager.Workspace
 					Gtk.ButtonsType.Ok, 
 					"Selected file already exsits. You should select non-existing file");
 				md.Run();
-				md.Hide();
+				md.Destroy();
 				return;
 			}
 			
@@ -297,6 +296,7 @@ namespace solManager.Workspace
 			{
 				controller.onOpenWorkspace(fcd.Filename);
 			}
+			fcd.Destroy();
 		}
 		
 		// When "Save" menu item is invoked
@@ -1031,7 +1031,8 @@ namespace solManager.Workspace
 			    if (treeSelection.CountSelectedRows() <= 1)
 			    {
 					treeSelection.UnselectAll ();
-					treeSelection.SelectPath (path);
+					if (path != null)
+						treeSelection.SelectPath (path);
 			    }
  
 			    Gtk.TreeModel model;

@@ -180,12 +180,6 @@ namespace solManager.Tests
 				controller.onSaveWorkspace();
 				controller.onCloseWorkspace();
 			}
-			// the program keeps its file choosers, which would report the folder deleted here
-			foreach( Gtk.Window w in Gtk.Window.ListToplevels() )
-			{
-				if( w is Gtk.FileChooserDialog )
-					w.Destroy();
-			}
 			Directory.SetCurrentDirectory( Path.GetTempPath() );
 			Directory.Delete( dir, true );
 		}

@@ -58,10 +58,13 @@ namespace solManager
 				XmlTextReader reader = new XmlTextReader(settingsFileName);
 				reader.XmlResolver = null;
 				reader.WhitespaceHandling = WhitespaceHandling.None;
-				reader.MoveToContent ();
 				XmlDocument doc = new XmlDocument();
-				doc.Load (reader);
-				reader.Close ();
+				try{
+					reader.MoveToContent ();
+					doc.Load (reader);
+				}finally{
+					reader.Close ();
+				}
 				XmlElement settings_elem = doc.FirstChild as XmlElement;
 				if(settings_elem == null || settings_elem.Name != "Settings"){
 					throw new sol.Exception("Invalid settings format");
@@ -94,10 +97,13 @@ namespace solManager
 				}
 				XmlTextWriter writer = new XmlTextWriter(settingsFileName, System.Text.Encoding.Default);
 				writer.Formatting = Formatting.Indented;
-				writer.WriteStartDocument (true);
-				doc.WriteTo(writer);
-				writer.WriteEndDocument ();
-				writer.Close ();
+				try{
+					writer.WriteStartDocument (true);
+					doc.WriteTo(writer);
+					writer.WriteEndDocument ();
+				}finally{
+					writer.Close ();
+				}
 			} catch(SystemException){
 				// whatever happened, we couldn't save setting file.
 				// if it was in the middle of truncation, file content is probably lost :-/

@@ -73,7 +73,7 @@ namespace solManager.Utils
 				formatted);
 			
 			int response = msgbox.Run();
-			msgbox.Hide();
+			msgbox.Destroy();
 			
 			if (response == (int)Gtk.ResponseType.Ok) return MsgBox.Response.Ok;
 			else if (response == (int)Gtk.ResponseType.Cancel) return MsgBox.Response.Cancel;

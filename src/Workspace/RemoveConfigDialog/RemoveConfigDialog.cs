@@ -74,7 +74,7 @@ namespace solManager.Utils.RemoveConfigDialog
 
 			int resp = cfgremovedialog.Run();
 			
-			cfgremovedialog.Hide();
+			cfgremovedialog.Destroy();
 			
 			if (resp == (int)Gtk.ResponseType.Ok)
 			{

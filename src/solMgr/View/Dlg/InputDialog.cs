@@ -40,11 +40,12 @@ namespace solManager.Utils
 		public bool Run()
 		{
 			int response = inputdialog.Run();
-			inputdialog.Hide();
+			string text = entry.Text;
+			inputdialog.Destroy();
 			
 			if (response == (int)Gtk.ResponseType.Ok)
 			{
-				result = entry.Text;
+				result = text;
 				return true;
 			}
 			

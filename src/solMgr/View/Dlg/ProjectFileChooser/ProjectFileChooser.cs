@@ -61,11 +61,11 @@ namespace solManager.Utils.ProjectFileChooser
 		public bool Run (out string filename)
 		{
 			int response = dialog.Run();
-			dialog.Hide();
+			filename = dialog.Filename;
+			dialog.Destroy();
 			
 			if (response == (int)Gtk.ResponseType.Ok)
 			{
-				filename = dialog.Filename;
 				return true;
 			}
 			

@@ -114,6 +114,7 @@ namespace solManager.Workspace.Configs.Editors
 				System.Diagnostics.Process proc = System.Diagnostics.Process.Start(info);
 				string output = proc.StandardOutput.ReadToEnd();
 				proc.WaitForExit();
+				proc.Close();
 				
 				string[] segments = output.Split('\n');
 				foreach(string segment in segments) {

@@ -83,14 +83,14 @@ namespace solManager.Utils.AddFilesChooser
 
             int result = dialog.Run();
 
-            dialog.Hide();
-
+            string[] files = null;
             if (result == (int)ResponseType.Ok)
             {
-                return GLib.Marshaller.ListToArray<string>(new GLib.SList(gtk_file_chooser_get_filenames(dialog.Handle), typeof(string), true, false));
+                files = GLib.Marshaller.ListToArray<string>(new GLib.SList(gtk_file_chooser_get_filenames(dialog.Handle), typeof(string), true, false));
             }
 
-            return null;
+            dialog.Destroy();
+            return files;
         }        
     }
 }

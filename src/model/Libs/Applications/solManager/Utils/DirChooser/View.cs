@@ -39,11 +39,12 @@ namespace solManager.Utils.DirChooser
 
             int result = dialog.Run();
 
-            dialog.Hide();
+            string folder = dialog.Filename;
+            dialog.Destroy();
 
             if (result == (int)ResponseType.Ok)
             {
-                return dialog.Filename;
+                return folder;
             }
 
             return null;
