@@ -664,7 +664,7 @@ namespace solManager.Workspace
 					return;
 				}
 				
-				if( Workspace.getConfiguration( newName ) != null )
+				if( newName != oldName && Workspace.getConfiguration( newName ) != null )
 				{
 					MsgBox.Show( MsgBox.Type.Error, MsgBox.ButtonSet.Ok, "Configuration named \"{0}\" already exists in workspace.", newName );
 					return;

@@ -275,7 +275,10 @@ namespace solManager.Workspace.PopupMenu
 			
 				sol.Item	item=new sol.Item(relPath);
 				
-				sFolder.addItem(item);
+				if( pRec.Project.findByName(relPath)==null )
+					sFolder.addItem(item);
+				else
+					solManager.Utils.Log.Get().message("Notice: File \"{0}\" already registered in project. Skipping\n",relPath);
 			}
 			
 			string[] dirs=System.IO.Directory.GetDirectories(folderPath);

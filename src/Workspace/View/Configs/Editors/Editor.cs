@@ -68,6 +68,8 @@ namespace solManager.Workspace.Configs.Editors
 		{
 			// remove grab from mouse and keyboard
 			Gtk.Grab.Remove(this);
+			Gdk.Pointer.Ungrab(Gtk.Global.CurrentEventTime);
+			Gdk.Keyboard.Ungrab(Gtk.Global.CurrentEventTime);
 
 			this.Hide();
 		}
@@ -100,6 +102,10 @@ namespace solManager.Workspace.Configs.Editors
 		
 		public void hideEditor(Status status)
 		{
+			// a hidden editor has ended its edit, or waits for its dialog: the focus it loses ends nothing
+			if (!this.Visible)
+				return;
+			
 			unlockEditor();
 			
 			this.status = status;

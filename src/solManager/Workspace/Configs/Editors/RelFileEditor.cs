@@ -64,7 +64,7 @@ namespace solManager.Workspace.Configs.Editors
 			this.Hide();
 			
 			string caption = relFilePath.getTitle();
-			FileChooserDialog fdlg = new FileChooserDialog(caption, this, relFilePath is RelativeFilePathSave ? FileChooserAction.Save : FileChooserAction.Open, Stock.Cancel, ResponseType.Cancel, Stock.Open, ResponseType.Accept);
+			FileChooserDialog fdlg = new FileChooserDialog(caption, this, relFilePath is RelativeFilePathSave ? FileChooserAction.Save : FileChooserAction.Open, Stock.Cancel, ResponseType.Cancel, relFilePath is RelativeFilePathSave ? Stock.Save : Stock.Open, ResponseType.Accept);
 			
 			FileFilter ff = new FileFilter();
 			ff.Name = "Files (" + relFilePath.getDefaultFilter() + ")";
@@ -90,10 +90,10 @@ namespace solManager.Workspace.Configs.Editors
 				entry.Text = relPath;
 			}
 			
-			fdlg.Hide();
+			fdlg.Destroy();
 
 			entry.SelectRegion(0, -1);
-			this.Show();
+			lockEditor();
 		}
 	}
 }
