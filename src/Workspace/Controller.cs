@@ -867,9 +867,9 @@ namespace solManager.Workspace
 
 			for( int i=0; i<maxRecentFiles; i++ )
 			{
-				string path = string.Format( "Recent{0}", i );
+				string key = string.Format( "Recent{0}", i );
 				string fileName;
-				if( Settings.Get().getProperty( path, out fileName ) == true )
+				if( Settings.Get().getProperty( key, out fileName ) == true )
 				{
 					recentFiles.Add( fileName );
 				}
@@ -880,8 +880,8 @@ namespace solManager.Workspace
 		{
 			for( int i=0; i<Math.Min( maxRecentFiles, recentFiles.Count ); i++ )
 			{
-				string path = string.Format( "Recent{0}", i );
-				Settings.Get().setProperty( path, (string)recentFiles[i] );
+				string key = string.Format( "Recent{0}", i );
+				Settings.Get().setProperty( key, (string)recentFiles[i] );
 			}
 		}
 

@@ -466,17 +466,17 @@ namespace solManager.Workspace
 					sol.Configuration cfg = 
 						controller.Workspace.getConfiguration( controller.ActiveConfiguration);
 					
-					int isSkipped = 900;
+					int weight = (int)Pango.Weight.Heavy;
 
 					if (cfg != null && cfg.isSkipped(pRec.Project)) {
-						isSkipped = 300;						
+						weight = (int)Pango.Weight.Light;						
 					}
 					
 					// Append node
 					foundIter = treeStore.AppendValues(iterProjects, treeViewIcons[1],
 						pRec.Project.Name, 
 						"./" + sol.Util.Combine(pRec.RelativePath, pRec.Name),
-						pRec, isSkipped );
+						pRec, weight );
 					
 					// Save node for quick access
 					treeItems_ref[pRec] = foundIter;
@@ -599,7 +599,7 @@ namespace solManager.Workspace
 					treeStore.SetValue(foundIter, 1, System.IO.Path.GetFileName(sol.Util.ConvertToSystemPath(item.Name)));
 					treeStore.SetValue(foundIter, 2, System.IO.Path.GetDirectoryName(sol.Util.ConvertToSystemPath(item.Name)));
 					treeStore.SetValue(foundIter, 3, item);
-					treeStore.SetValue(foundIter, 4, 400);							
+					treeStore.SetValue(foundIter, 4, (int)Pango.Weight.Normal);							
 					
 					treeItems_ref[item] = foundIter;
 				}
@@ -775,7 +775,7 @@ namespace solManager.Workspace
 				"Workspace <"+controller.Workspace.Name+">", 
 				controller.Workspace.WorkingFolder,
 				controller.Workspace, 
-				700);
+				(int)Pango.Weight.Bold);
 
 			treeItems_ref[controller.Workspace] = iterRoot;
 				
@@ -785,7 +785,7 @@ namespace solManager.Workspace
 				"Projects", 
 				"",
 				controller.HolderProjects, 
-				300);
+				(int)Pango.Weight.Light);
 
 			treeItems_ref[controller.HolderProjects] = iterProjects;
 				
@@ -795,7 +795,7 @@ namespace solManager.Workspace
 				"Configurations", 
 				"",
 				controller.HolderConfigs, 
-				300);
+				(int)Pango.Weight.Light);
 				
 			treeItems_ref[controller.HolderConfigs] = iterConfigs;
 
@@ -812,7 +812,7 @@ namespace solManager.Workspace
 					controller.Workspace.getConfiguration(i).Name,
 					controller.Workspace.getConfiguration(i).Info.Description,
 					controller.Workspace.getConfiguration(i),
-					400);
+					(int)Pango.Weight.Normal);
 
 				treeItems_ref[controller.Workspace.getConfiguration(i)] = iter;
 			}

@@ -275,9 +275,9 @@ namespace solManager.Workspace.Configs
 			if (propertiesStore.GetIter(out iter, treepath) )
 			{
 				propertiesView.ScrollToCell(treepath, null,false,0,0);
-				PropertyDesc PrDesc = propertiesStore.GetValue(iter, (int)PropsIndex.Description) as PropertyDesc;
-				if (PrDesc != null){
-					labelDescription.Text = PrDesc.Description;
+				PropertyDesc desc = propertiesStore.GetValue(iter, (int)PropsIndex.Description) as PropertyDesc;
+				if (desc != null){
+					labelDescription.Text = desc.Description;
 				}else{
 					labelDescription.Text = "";
 				}
@@ -344,31 +344,31 @@ namespace solManager.Workspace.Configs
 		   conflict should be returned*/
 
 			ArrayList projValues = new ArrayList();
-			string authorValue;
+			string propValue;
 			{
 				foreach (Project proj in controller.Projects)
 					foreach (String configName in configNames) {
-						authorValue = proj.getConfigProperties (configName).GetProperty (propertyName);
-						projValues.Add (authorValue);
+						propValue = proj.getConfigProperties (configName).GetProperty (propertyName);
+						projValues.Add (propValue);
 					}
 			}
 
 			PropertyStatus retStatus = PropertyStatus.Ok;
 			{//ws values
-				string MyValue = null, MyWsValue;
+				string firstValue = null, wsValue;
 				foreach (String configName in configNames) {
-					MyWsValue = controller.Workspace.getConfigProperties (configName).GetProperty (propertyName);
-					if (MyWsValue == null || MyWsValue.Length == 0) {
+					wsValue = controller.Workspace.getConfigProperties (configName).GetProperty (propertyName);
+					if (wsValue == null || wsValue.Length == 0) {
 						if (!desc.CanBeEmpty) {
 							retStatus = PropertyStatus.InvalidValue;
 							break;
 						}
 						continue;
 					}
-					if (MyValue == null) {
-						MyValue = MyWsValue;
+					if (firstValue == null) {
+						firstValue = wsValue;
 					}
-					if (retStatus != PropertyStatus.InvalidValue && MyValue != MyWsValue) {
+					if (retStatus != PropertyStatus.InvalidValue && firstValue != wsValue) {
 						retStatus = PropertyStatus.OkMultiple;
 					}
 				}
@@ -376,13 +376,13 @@ namespace solManager.Workspace.Configs
 
 			PropertyStatus finalStatus = PropertyStatus.Ok;
 			{ //compare with proj values
-				string MyValue = null;
+				string firstValue = null;
 				if (projValues.Count == 0)
 					finalStatus = retStatus;
 				foreach (string val in projValues) {
 					if (val == null || val.Length == 0) {
 						//We could be either empty or inherited
-						if (MyValue == null || MyValue == "") {
+						if (firstValue == null || firstValue == "") {
 							if (retStatus == PropertyStatus.Ok || retStatus == PropertyStatus.OkMultiple) {
 								finalStatus = PropertyStatus.OkInherited;
 							}
@@ -395,22 +395,22 @@ namespace solManager.Workspace.Configs
 							else
 								finalStatus = PropertyStatus.OkInherited;
 						}
-						if (MyValue != null) {
+						if (firstValue != null) {
 							if (finalStatus == PropertyStatus.Ok || finalStatus == PropertyStatus.OkInherited) {
-								//We now that MyValue isn't empty..
-								if (MyValue != "")
+								//We now that firstValue isn't empty..
+								if (firstValue != "")
 									finalStatus = PropertyStatus.OkMultiple;
 							}
 						}
-						if (MyValue == null) {
-							MyValue = "";
+						if (firstValue == null) {
+							firstValue = "";
 						}
 						continue;
 					}
 
 
-					if (MyValue == null) {
-						MyValue = val;
+					if (firstValue == null) {
+						firstValue = val;
 					}
 					/*if desc.Type is relativeFilePath*/
 					if (desc.Type.IsSubclassOf (typeof(RelativeFilePath))) {
@@ -419,7 +419,7 @@ namespace solManager.Workspace.Configs
 							finalStatus = PropertyStatus.Warning;
 						}
 					}
-					if (val != MyValue && finalStatus == PropertyStatus.Ok) {
+					if (val != firstValue && finalStatus == PropertyStatus.Ok) {
 						finalStatus = PropertyStatus.OkMultiple;
 					}
 				}
@@ -434,13 +434,13 @@ namespace solManager.Workspace.Configs
 			if (scope == LineScope.Project) {
 				foreach (Project proj in controller.Projects) {
 					foreach (String configName in configNames) {
-						string authorValue = proj.getConfigProperties (configName).GetProperty (propertyName);
-						if (authorValue == null) {
+						string propValue = proj.getConfigProperties (configName).GetProperty (propertyName);
+						if (propValue == null) {
 							return "";
 						}
 						if (retVal == null) {
-							retVal = authorValue;
-						} else if (retVal.Equals (authorValue) == false) {
+							retVal = propValue;
+						} else if (retVal.Equals (propValue) == false) {
 							return "";
 						}
 					}
@@ -449,13 +449,13 @@ namespace solManager.Workspace.Configs
 				return retVal;
 			} else {
 				foreach (String configName in configNames) {
-					string authorValue = controller.Workspace.getConfigProperties (configName).GetProperty (propertyName);
-					if (authorValue == null) {
+					string propValue = controller.Workspace.getConfigProperties (configName).GetProperty (propertyName);
+					if (propValue == null) {
 						return "";
 					}
 					if (retVal == null) {
-						retVal = authorValue;
-					} else if (retVal.Equals (authorValue) == false) {
+						retVal = propValue;
+					} else if (retVal.Equals (propValue) == false) {
 						return "";
 					}
 				}
@@ -468,13 +468,13 @@ namespace solManager.Workspace.Configs
 			//first try to get inherited the project level
 			foreach (Project proj in controller.Projects) {
 				foreach (String configName in configNames) {
-					string authorValue = proj.getConfigProperties (configName).GetProperty (propertyName);
-					if (authorValue != null && authorValue.Length == 0) {
-						authorValue = null;
+					string propValue = proj.getConfigProperties (configName).GetProperty (propertyName);
+					if (propValue != null && propValue.Length == 0) {
+						propValue = null;
 					}
 					if (retVal == null) {
-						retVal = authorValue;
-					} else if (retVal.Equals (authorValue) == false) {
+						retVal = propValue;
+					} else if (retVal.Equals (propValue) == false) {
 						return "<<multiple values>>";
 					}
 				}
@@ -483,13 +483,13 @@ namespace solManager.Workspace.Configs
 			//if project value is null or empty, then get it from workspace directly
 			if (retVal == null || retVal.Length == 0) {
 				foreach (string configName in configNames) {
-					string authorValue = controller.Workspace.getConfigProperties (configName).GetProperty (propertyName);
-					if (authorValue == null) {
-						authorValue = "";
+					string propValue = controller.Workspace.getConfigProperties (configName).GetProperty (propertyName);
+					if (propValue == null) {
+						propValue = "";
 					}
 					if (retVal == null) {
-						retVal = authorValue;
-					} else if (retVal.Equals (authorValue) == false) {
+						retVal = propValue;
+					} else if (retVal.Equals (propValue) == false) {
 						return "<<multiple values>>";
 					}
 				}

@@ -37,17 +37,17 @@ namespace solManager.Workspace.PropsView {
 			TreeIter       item;
 			view.Model.GetIter(out item,new TreePath(path));
 			
-			string	Name = (string) view.Model.GetValue(item, 0);
-			Controller.ItemProperty value = (Controller.ItemProperty) view.Model.GetValue(item, 2);
+			string	name = (string) view.Model.GetValue(item, 0);
+			Controller.ItemProperty property = (Controller.ItemProperty) view.Model.GetValue(item, 2);
 			
-			if ( !value.IsEditable )
+			if ( !property.IsEditable )
 				return null;
 			
 			solManager.Workspace.Configs.Editors.Editor editor = null;
 			
-			if ( value.Values != null && value.Values.Length > 0 ) {
-				sol.Types.StringChoice	list=new sol.Types.StringChoice(value.Values);
-				editor=new solManager.Workspace.Configs.Editors.ComboEditor(list,cell_area,Name,this.Text);
+			if ( property.Values != null && property.Values.Length > 0 ) {
+				sol.Types.StringChoice	list=new sol.Types.StringChoice(property.Values);
+				editor=new solManager.Workspace.Configs.Editors.ComboEditor(list,cell_area,name,this.Text);
 			}
 			
 			if ( editor != null ) {
@@ -62,20 +62,17 @@ namespace solManager.Workspace.PropsView {
 		}
 		
 		public virtual event EditedHandler Edited {
-			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-			add { f += value; }
-			
-			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-			remove { f -= value; }
+			add { onEdited += value; }
+			remove { onEdited -= value; }
 		}
 		
 		 private void editor_EditingDone(object sender, EventArgs e) {
 			Configs.Editors.Editor editor=sender as Configs.Editors.Editor;
 			
-			if (f != null)
-				f(this,new EditedArgs( editor.getResult(),editor.Path ));
+			if (onEdited != null)
+				onEdited(this,new EditedArgs( editor.getResult(),editor.Path ));
 	    }
 		
-		private EditedHandler f;
+		private EditedHandler onEdited;
 	}
 }

@@ -172,13 +172,13 @@ namespace solManager.Workspace.Configs.Editors
 			rootX += this.Allocation.X;
 			rootY += this.Allocation.Y;
 			
-			Gdk.Rectangle origal_alloc = this.Allocation;
+			Gdk.Rectangle origAlloc = this.Allocation;
 			
 			// origin
-			int origx = origal_alloc.X + rootX;
-			int origy = origal_alloc.Y + rootY;
-			int endx = origx + origal_alloc.Width;
-			int endy = origy + origal_alloc.Height;
+			int origx = origAlloc.X + rootX;
+			int origy = origAlloc.Y + rootY;
+			int endx = origx + origAlloc.Width;
+			int endy = origy + origAlloc.Height;
 			
 			if (mouseX > origx && mouseX < endx && mouseY > origy && mouseY < endy)
 			{

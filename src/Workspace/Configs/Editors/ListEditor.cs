@@ -44,7 +44,7 @@ namespace solManager.Workspace.Configs.Editors
 				hBox.PackStart(scroller, true, true, 1);
 
 				// attach a key press event
-				textview.KeyPressEvent += new KeyPressEventHandler(entry_KeyPressEventT);
+				textview.KeyPressEvent += new KeyPressEventHandler(textview_KeyPressEvent);
 			}
 			else
 			{
@@ -101,7 +101,7 @@ namespace solManager.Workspace.Configs.Editors
 			}
 		}
 		[GLib.ConnectBefore]
-		private void entry_KeyPressEventT(object o, Gtk.KeyPressEventArgs args)
+		private void textview_KeyPressEvent(object o, Gtk.KeyPressEventArgs args)
 		{
 			if (args.Event.Key == Gdk.Key.Escape)
 			{
