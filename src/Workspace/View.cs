@@ -986,7 +986,7 @@ namespace solManager.Workspace
 			{
 				if (model.GetIter(out treeIter, p))
 				{
-					value = model.GetValue(treeIter, 3) as object;
+					value = model.GetValue(treeIter, 3);
 					if (value != null)
 						list.Add(value);
 				}
@@ -1044,7 +1044,7 @@ namespace solManager.Workspace
 				foreach(Gtk.TreePath p in paths)
 				{
 					if (model.GetIter(out treeIter, p))
-						list.Add(model.GetValue(treeIter, 3) as object);
+						list.Add(model.GetValue(treeIter, 3));
 				}
 				
 				controller.onPopupMenu(list.ToArray());		

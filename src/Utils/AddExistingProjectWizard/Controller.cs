@@ -121,18 +121,18 @@ namespace solManager.Utils.AddExistingProjectWizard
         {
             if (view.Run() == Wizard.Result.Ok)
             {
-                solManager.Utils.AddExistingProjectWizard.Controller.ConfigAction[] cac = view.Actions;
+                ConfigAction[] cac = view.Actions;
 
                 sol.Project p = view.Project;
 
-                foreach(solManager.Utils.AddExistingProjectWizard.Controller.ConfigAction c in cac)
+                foreach(ConfigAction c in cac)
                 {
                     switch (c.Action)
                     {
-                        case solManager.Utils.AddExistingProjectWizard.Controller.Action.Keep:
+                        case Action.Keep:
                             break;
 
-                        case solManager.Utils.AddExistingProjectWizard.Controller.Action.New:
+                        case Action.New:
                             if (p.getConfigProperties(c.Name) != null)
                             {
                                 ConfigProperties cp = p.getConfigProperties(c.Name);
@@ -149,13 +149,13 @@ namespace solManager.Utils.AddExistingProjectWizard
                             p.addConfigProperties(c.Name, controller.Workspace.getConfiguration(c.Name).createConfigProperties());
                             break;
 
-                        case solManager.Utils.AddExistingProjectWizard.Controller.Action.NewOverwrite:
+                        case Action.NewOverwrite:
                             if (p.getConfigProperties(c.Name) != null)
                                 p.removeConfigProperties(c.Name);
                             p.addConfigProperties(c.Name, controller.Workspace.getConfiguration(c.Name).createConfigProperties());
                             break;
 
-                        case solManager.Utils.AddExistingProjectWizard.Controller.Action.Remove:
+                        case Action.Remove:
                             p.removeConfigProperties(c.Name);
                             break;
 

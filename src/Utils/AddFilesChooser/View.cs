@@ -42,9 +42,9 @@ namespace solManager.Utils.AddFilesChooser
                 string[] fl = conf.Info.FileFilters;
                 foreach (string f in fl)
                 {
-                    string[] pair = f.Split(new char[1] { '|' });
+                    string[] pair = f.Split('|');
 
-                    string[] pattern = pair[1].Split(new char[1] { ',' });
+                    string[] pattern = pair[1].Split(',');
 
                     FileFilter filter = new FileFilter();
                     filter.Name = pair[0];

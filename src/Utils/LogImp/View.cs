@@ -45,7 +45,7 @@ namespace solManager.Utils.LogImp
 
             if (Settings.Get().getProperty("LogView", out s))
             {
-                string[] p = s.Split(new char[1] { ';' });
+                string[] p = s.Split(';');
 
                 if (p.Length == 4)
                 {
@@ -97,9 +97,6 @@ namespace solManager.Utils.LogImp
 
             while (Gtk.Application.EventsPending())
                 Gtk.Application.RunIteration();
-
-            return;
-
         }
         private void window_DeleteEvent(object o, DeleteEventArgs args)
         {

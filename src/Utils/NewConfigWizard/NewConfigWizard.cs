@@ -134,8 +134,7 @@ namespace solManager.Utils.NewConfigWizard
 			TreeIter iter;
 			combobox_ConfigType.GetActiveIter(out iter);
 			
-			sol.Configuration cfg = (sol.Configuration)storeConfigs.GetValue(iter, 1);
-			return cfg;
+			return (sol.Configuration)storeConfigs.GetValue(iter, 1);
         }
 
         public string getNewConfigName()
@@ -150,8 +149,7 @@ namespace solManager.Utils.NewConfigWizard
 			TreeIter iter;
 			if (radio_TemplateCopy.Active && combobox_SourceConfig.GetActiveIter(out iter))
 			{
-				sol.Configuration cfg = (sol.Configuration)storeSources.GetValue(iter, 1);
-	            return cfg;
+				return (sol.Configuration)storeSources.GetValue(iter, 1);
 			}
 			else
 				return null;

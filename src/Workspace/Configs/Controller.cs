@@ -20,7 +20,7 @@ namespace solManager.Workspace.Configs
 				if(obj is sol.Workspace.ProjectRecord)
 					list.Add((obj as sol.Workspace.ProjectRecord).Project);
 				else if(obj is Project)
-					list.Add((obj as Project));
+					list.Add(obj);
 			}
 			projects = (Project[])list.ToArray(typeof(Project));
 			workspace = controller.Workspace;

@@ -28,8 +28,7 @@ namespace solManager.Utils.AddExistingProjectWizard.ActionView
 
         public override CellEditable StartEditing(Gdk.Event evnt, Widget widget, string path, Gdk.Rectangle background_area, Gdk.Rectangle cell_area, CellRendererState flags)
         {
-            if (!Editable       //returns if not editable
-                ) return null;
+            if (!Editable) return null;       //returns if not editable
             
             TreeView treeview = (TreeView) widget;
 

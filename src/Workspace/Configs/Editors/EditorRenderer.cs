@@ -38,9 +38,9 @@ namespace solManager.Workspace.Configs.Editors
 			
 			
 			// get selected item name, type, value
-			string name = (string)view.propertiesStore.GetValue(selected, 0);
-			sol.PropertyDesc pdescr = (sol.PropertyDesc)view.propertiesStore.GetValue(selected, 4);
-			string value = (string)view.propertiesStore.GetValue(selected, 1);
+			string name = (string)view.propertiesStore.GetValue(selected, (int)View.PropsIndex.Name);
+			sol.PropertyDesc pdescr = (sol.PropertyDesc)view.propertiesStore.GetValue(selected, (int)View.PropsIndex.Description);
+			string value = (string)view.propertiesStore.GetValue(selected, (int)View.PropsIndex.Value);
 			
 			Editor editor = null;
 
