@@ -137,12 +137,12 @@ namespace solManager.Tests
 				null, view, path, new Gdk.Rectangle(), new Gdk.Rectangle(), 0 );
 			string opened = editor.getResult();
 			Gtk.ComboBox combo = (Gtk.ComboBox)editor.Child;
-			combo.Popdown();
-			combo.Model.GetIterFromString( out iter, row( combo.Model, value ) );
-			combo.SetActiveIter( iter );
-			// the editor's window reports its focus lost, as the main loop goes on
+			// the list that the editor opens takes the editor's focus, as the main loop goes on
 			while( Gtk.Application.EventsPending() )
 				Gtk.Application.RunIteration();
+			combo.Model.GetIterFromString( out iter, row( combo.Model, value ) );
+			combo.SetActiveIter( iter );
+			combo.Popdown();
 			return opened;
 		}
 	}

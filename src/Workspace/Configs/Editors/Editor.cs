@@ -103,7 +103,8 @@ namespace solManager.Workspace.Configs.Editors
 		public void hideEditor(Status status)
 		{
 			// a hidden editor has ended its edit, or waits for its dialog: the focus it loses ends nothing
-			if (!this.Visible)
+			// (a choice in the combo editor's list, whose grab took the focus, still does)
+			if (!this.Visible && status == Status.FocusLost)
 				return;
 			
 			unlockEditor();
